@@ -19,7 +19,7 @@ namespace XPression
         {
             System.Drawing.Bitmap Bmp = null;
             byte[] buf;
-            GCHandle gch;
+            GCHandle gch = new GCHandle();
             IntPtr start;
 
             try
@@ -45,7 +45,6 @@ namespace XPression
                     // released next.
                     Bmp = new System.Drawing.Bitmap(Raw);
                     Raw.Dispose();
-                    gch.Free();
                 }
                 else 
                 {
@@ -59,6 +58,13 @@ namespace XPression
             }
             catch
             {
+            }
+            finally
+            {
+                if (gch.IsAllocated)
+                {
+                    gch.Free();
+                }
             }
 
             return Bmp;
@@ -93,11 +99,16 @@ namespace XPression
                     Bmp.Save(FileName, Format);
                     result = true;
                 }
-
-                Bmp = null;
             }
             catch 
             {
+            }
+            finally
+            {
+                if (Bmp != null)
+                {
+                    Bmp.Dispose();
+                }
             }
 
             return result;
