@@ -32,7 +32,7 @@ namespace XPression
                     // The buffer holds a BMP file whose pixels start after the 54-byte header
                     // (0x36). The negative offsets read the width at byte 18 (54 - 36) and the
                     // height at byte 22 (54 - 32).
-                    start = (IntPtr)(gch.AddrOfPinnedObject() + 0x36);
+                    start = gch.AddrOfPinnedObject() + 0x36;
                     int wd = Marshal.ReadInt32(start, -36);
                     int ht = Marshal.ReadInt32(start, -32);
                     // Stride is 4 * width because each 32bpp pixel is 4 bytes. For example, a
